@@ -335,8 +335,8 @@ public class GameManager : MonoBehaviour
         }
         Debug.Log("weiter nach schleife");        
         anzahlSpielerInSpielerListe = spielerliste.Count;
-        // The host reference is cleared on every departure, whoever left.
-        serverMirrorPlayer = null;
+        // The host reference is cleared only when the host's own player leaves.
+        if (serverMirrorPlayer == _mirrorPlayerGO) serverMirrorPlayer = null;
         Debug.Log("weiter nach schleife2");
     }
 

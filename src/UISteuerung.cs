@@ -187,14 +187,13 @@ public class UISteuerung : MonoBehaviour
 
     /// <summary>
     /// When the server is lost, show the notice, reset the player list, then rebuild the start
-    /// menu.
+    /// menu a second later.
     /// </summary>
     private void Mein_OnMeinClientHatDasSpielVerlassen(object sender, System.EventArgs e)
     {
         SetHinweisText("Lobby verlassen - keine Verbindung zum Server.");
         GameManager.MeineInstanz.SpielerListeInitialisieren();
-        new WaitForSeconds(1f);
-        UIInitialisieren();
+        Invoke("UIInitialisieren", 1f);
     }
 
     public GameObject GetLobbyPanel()

@@ -17,7 +17,7 @@ static class Bildschirm
     static float zuletztGezeigt = -10f;
     static bool ausstehend;
 
-    /// <summary>Prints after a command, and when the screen changed (at most once a second); not
+    /// <summary>Prints after a command, and when the screen changed (at most twice a second); not
     /// in the frame that loaded a scene, whose scripts have not started yet.</summary>
     public static void Zeigen(bool erzwungen)
     {
@@ -28,7 +28,7 @@ static class Bildschirm
         var text = new StringBuilder();
         foreach (GameObject wurzel in Laufzeit.Wurzeln()) text.Append(Text(wurzel));
         string bild = text.ToString();
-        if (!erzwungen && (bild == zuletzt || Time.time - zuletztGezeigt < 1f)) return;
+        if (!erzwungen && (bild == zuletzt || Time.time - zuletztGezeigt < 0.5f)) return;
         zuletzt = bild;
         zuletztGezeigt = Time.time;
         Console.Write("=== Bildschirm: " + Laufzeit.AktiveSzene + " | Fenster: " + Screen.fullScreenMode + " ===\n" + bild + "===\n");
