@@ -94,6 +94,7 @@ public class LevelManagerGalgenSpiel : MonoBehaviour
         {
             Debug.Log("in MeinNetzwerkManager_OnIchBinClientDieSceneIstErfolgreichGeladenWorden");
 
+            INITPunkte();
             galgenZaehler = 0;
 
             if (meinMirrorPlayerGO.GetComponent<Mirror.NetworkIdentity>().isServer)
@@ -205,6 +206,7 @@ public class LevelManagerGalgenSpiel : MonoBehaviour
             eingabePanel.transform.Find("EingabefeldDesSuchworts").GetComponent <TMPro.TMP_InputField> ().text = "";
 
             // Hinweisebene
+            hinweisText.gameObject.SetActive(true);
             hinweisText.text = "Du bist in dieser Runde der Quizmaster";
         }
         else

@@ -10,12 +10,21 @@ public class LanTests
     {
         var host = new Spieler();
         var gast = new Spieler();
-        host.Tippe("klicke HostLANBTN");
-        host.WarteAuf(Host);
-        gast.Tippe("klicke ClientLANBTN");
-        host.WarteAuf(Host, Gast);
-        gast.WarteAuf(Host, Gast);
-        return (host, gast);
+        try
+        {
+            host.Tippe("klicke HostLANBTN");
+            host.WarteAuf(Host);
+            gast.Tippe("klicke ClientLANBTN");
+            host.WarteAuf(Host, Gast);
+            gast.WarteAuf(Host, Gast);
+            return (host, gast);
+        }
+        catch
+        {
+            host.Dispose();
+            gast.Dispose();
+            throw;
+        }
     }
 
     [Fact]

@@ -1,6 +1,5 @@
 static partial class Szenen
 {
-    static void Galgenspiel() { }
     static void Landschaft() { }
     static void GeisterVilla() { }
 }
