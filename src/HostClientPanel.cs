@@ -40,6 +40,7 @@ public class HostClientPanel : MonoBehaviour
         }
 
         AufStartwerteSetzen();
+        InvokeRepeating("DauerhafterTestAufSteam", 0f, 1f); // Steam wird überprüft solange das Panel aktiv ist
     }
 
     void OnDisable()

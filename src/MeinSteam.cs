@@ -60,6 +60,7 @@ public class MeinSteam : MonoBehaviour
         if (IstSteamAn() == true)
         {
             SteamCallbacksInit();
+            SteamInfosLaden();
             UISteuerung.MeineInstanz.SetHinweisText(SteamFriends.GetPersonaName() + " Steam-IP " + meineSteamId.ToString());
             SteamFreundeListeLaden();
         }

@@ -58,9 +58,12 @@ namespace Steamworks
         {
             if (!IsSteamRunning()) return;
             SteamNetz.PostAbholen();
-            while (SteamNetz.ergebnisse.TryDequeue(out object ergebnis))
+            while (SteamNetz.ergebnisse.Count > 0 && SteamNetz.ergebnisse.Peek().ab <= UnityEngine.Time.time)
+            {
+                object ergebnis = SteamNetz.ergebnisse.Dequeue().ergebnis;
                 foreach (var (typ, rueckruf) in SteamNetz.rueckrufe.ToList().Where(r => r.typ == ergebnis.GetType()))
                     UnityEngine.Laufzeit.Geschuetzt(() => rueckruf(ergebnis));
+            }
         }
     }
 
@@ -100,7 +103,7 @@ namespace Steamworks
         {
             gefunden = SteamNetz.Lobbys().Where(l => l.Typ == (int)ELobbyType.k_ELobbyTypePublic && SteamNetz.Laeuft(l.Besitzer))
                 .Select(l => l.Id).Take(anzahlFilter).ToList();
-            SteamNetz.ergebnisse.Enqueue(new LobbyMatchList_t { m_nLobbiesMatching = (uint)gefunden.Count });
+            SteamNetz.Melden(new LobbyMatchList_t { m_nLobbiesMatching = (uint)gefunden.Count });
             anzahlFilter = 50;
         }
 
@@ -111,7 +114,7 @@ namespace Steamworks
 
         public static bool RequestLobbyData(CSteamID steamIDLobby)
         {
-            SteamNetz.ergebnisse.Enqueue(new LobbyDataUpdate_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID, m_ulSteamIDMember = steamIDLobby.m_SteamID, m_bSuccess = 1 });
+            SteamNetz.Melden(new LobbyDataUpdate_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID, m_ulSteamIDMember = steamIDLobby.m_SteamID, m_bSuccess = 1 });
             return true;
         }
 
@@ -123,8 +126,8 @@ namespace Steamworks
             lobby.Mitglieder.Add(SteamNetz.Ich);
             SteamNetz.Aendern(lobby.Id, l => { }, lobby);
             SteamNetz.aktuelleLobby = lobby.Id;
-            SteamNetz.ergebnisse.Enqueue(new LobbyCreated_t { m_eResult = EResult.k_EResultOK, m_ulSteamIDLobby = lobby.Id });
-            SteamNetz.ergebnisse.Enqueue(new LobbyEnter_t { m_ulSteamIDLobby = lobby.Id });
+            SteamNetz.Melden(new LobbyCreated_t { m_eResult = EResult.k_EResultOK, m_ulSteamIDLobby = lobby.Id });
+            SteamNetz.Melden(new LobbyEnter_t { m_ulSteamIDLobby = lobby.Id });
         }
 
         public static bool SetLobbyData(CSteamID steamIDLobby, string pchKey, string pchValue) =>
@@ -136,8 +139,8 @@ namespace Steamworks
             ulong id = steamIDLobby.m_SteamID;
             bool da = SteamNetz.Aendern(id, l => { if (!l.Mitglieder.Contains(SteamNetz.Ich)) l.Mitglieder.Add(SteamNetz.Ich); }) != null;
             if (da) SteamNetz.aktuelleLobby = id;
-            SteamNetz.ergebnisse.Enqueue(new LobbyEnter_t { m_ulSteamIDLobby = id, m_EChatRoomEnterResponse = da ? 1u : 2u });
-            if (da) SteamNetz.ergebnisse.Enqueue(new LobbyDataUpdate_t { m_ulSteamIDLobby = id, m_ulSteamIDMember = SteamNetz.Ich, m_bSuccess = 1 });
+            SteamNetz.Melden(new LobbyEnter_t { m_ulSteamIDLobby = id, m_EChatRoomEnterResponse = da ? 1u : 2u });
+            if (da) SteamNetz.Melden(new LobbyDataUpdate_t { m_ulSteamIDLobby = id, m_ulSteamIDMember = SteamNetz.Ich, m_bSuccess = 1 });
         }
     }
 
@@ -161,7 +164,10 @@ namespace Steamworks
         }
 
         internal static readonly List<(Type typ, Action<object> rueckruf)> rueckrufe = new();
-        internal static readonly Queue<object> ergebnisse = new();
+        internal static readonly Queue<(float ab, object ergebnis)> ergebnisse = new();
+
+        // Results come back a moment later, as from Steam's servers.
+        internal static void Melden(object ergebnis) => ergebnisse.Enqueue((UnityEngine.Time.time + 0.1f, ergebnis));
         internal static ulong aktuelleLobby;
         static readonly string ordner = Environment.GetEnvironmentVariable("STEAM_ORDNER") is { Length: > 0 } o ? o : Path.Combine(Path.GetTempPath(), "steam-ordner");
         static (ulong von, ulong lobby) letzteEinladung;
@@ -258,7 +264,7 @@ namespace Steamworks
                 ulong[] teile = File.ReadAllText(brief).Split(' ').Select(ulong.Parse).ToArray();
                 File.Delete(brief);
                 letzteEinladung = (teile[0], teile[1]);
-                ergebnisse.Enqueue(new LobbyInvite_t { m_ulSteamIDUser = teile[0], m_ulSteamIDLobby = teile[1] });
+                Melden(new LobbyInvite_t { m_ulSteamIDUser = teile[0], m_ulSteamIDLobby = teile[1] });
             }
         }
 
@@ -266,7 +272,7 @@ namespace Steamworks
         public static bool EinladungAnnehmen()
         {
             if (letzteEinladung.lobby == 0) return false;
-            ergebnisse.Enqueue(new GameLobbyJoinRequested_t { m_steamIDLobby = new(letzteEinladung.lobby), m_steamIDFriend = new(letzteEinladung.von) });
+            Melden(new GameLobbyJoinRequested_t { m_steamIDLobby = new(letzteEinladung.lobby), m_steamIDFriend = new(letzteEinladung.von) });
             return true;
         }
     }
