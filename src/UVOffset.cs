@@ -19,8 +19,8 @@ public class UVOffset : MonoBehaviour
         // The offset grows with elapsed time. For example, speed 0.5 at 4 seconds gives 2.0.
         float offset = Time.time * scrollSpeed;
         if(scrollY == true)
-            renderer.material.SetTextureOffset("_MainTex", new Vector2(offset, 0));
-        else
             renderer.material.SetTextureOffset("_MainTex", new Vector2(0, offset));
+        else
+            renderer.material.SetTextureOffset("_MainTex", new Vector2(offset, 0));
     }
 }

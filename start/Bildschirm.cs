@@ -74,7 +74,7 @@ static class Bildschirm
         if (o.GetComponent<CharacterController>() != null || o.GetComponent<Renderer>() != null)
             teile.Add("bei " + o.transform.position + " Drehung " + o.transform.eulerAngles);
         if (o.GetComponent<Camera>() is Camera kamera)
-            teile.Add(kamera.enabled ? "Kamera an" : "Kamera aus");
+            teile.Add((kamera.enabled ? "Kamera an" : "Kamera aus") + " Drehung " + o.transform.eulerAngles);
         if (o.GetComponent<Renderer>() is Renderer renderer && renderer.material != null)
             teile.Add("Material " + renderer.material.name + string.Concat(renderer.material.versaetze.Select(v => " " + v.Key + "-Versatz " + v.Value)));
         if (o.GetComponent<Animator>() is Animator animator && animator.parameter.Count > 0)
