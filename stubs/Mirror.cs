@@ -217,7 +217,6 @@ namespace Mirror
         public bool isClient => netIdentity != null && netIdentity.isClient;
         public bool isLocalPlayer => netIdentity != null && netIdentity.isLocalPlayer;
         public bool hasAuthority => netIdentity != null && netIdentity.hasAuthority;
-        public NetworkConnectionToClient connectionToClient => netIdentity?.connectionToClient;
 
         public virtual void OnStartServer() { }
         public virtual void OnStopServer() { }
@@ -531,7 +530,6 @@ namespace Mirror
         public int maxConnections = 100;
         public GameObject playerPrefab;
         public Transport transport;
-        public static string networkSceneName { get; private set; } = "";
         public bool isNetworkActive => NetworkServer.active || NetworkClient.active;
 
         bool trennungGemeldet, hostVerbindet;
@@ -632,7 +630,6 @@ namespace Mirror
         public virtual void ServerChangeScene(string newSceneName)
         {
             OnServerChangeScene(newSceneName);
-            networkSceneName = newSceneName;
             NetworkServer.AnAlle(Nachricht.Bauen(Art.Szene, newSceneName));
             SceneManager.LoadScene(newSceneName);
             szeneFuerServer = newSceneName;
@@ -642,7 +639,6 @@ namespace Mirror
 
         internal void ClientSzeneLaden(string name)
         {
-            networkSceneName = name;
             SceneManager.LoadScene(name);
             szeneFuerClient = name;
             ladeFrame = Time.frameCount;

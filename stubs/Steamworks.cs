@@ -26,14 +26,14 @@ namespace Steamworks
         public override string ToString() => m_SteamID.ToString();
     }
 
-    public enum EFriendFlags { k_EFriendFlagNone = 0, k_EFriendFlagImmediate = 4, k_EFriendFlagAll = 0xFFFF }
+    public enum EFriendFlags { k_EFriendFlagAll = 0xFFFF }
     public enum ELobbyType { k_ELobbyTypePrivate, k_ELobbyTypeFriendsOnly, k_ELobbyTypePublic, k_ELobbyTypeInvisible }
-    public enum EResult { k_EResultOK = 1, k_EResultFail = 2 }
+    public enum EResult { k_EResultOK = 1 }
 
     public struct LobbyCreated_t { public EResult m_eResult; public ulong m_ulSteamIDLobby; }
-    public struct LobbyEnter_t { public ulong m_ulSteamIDLobby; public uint m_EChatRoomEnterResponse; }
+    public struct LobbyEnter_t { public ulong m_ulSteamIDLobby; }
     public struct LobbyMatchList_t { public uint m_nLobbiesMatching; }
-    public struct LobbyDataUpdate_t { public ulong m_ulSteamIDLobby; public ulong m_ulSteamIDMember; public byte m_bSuccess; }
+    public struct LobbyDataUpdate_t { public ulong m_ulSteamIDLobby; }
     public struct LobbyInvite_t { public ulong m_ulSteamIDUser; public ulong m_ulSteamIDLobby; }
     public struct GameLobbyJoinRequested_t { public CSteamID m_steamIDLobby; public CSteamID m_steamIDFriend; }
 
@@ -114,7 +114,7 @@ namespace Steamworks
 
         public static bool RequestLobbyData(CSteamID steamIDLobby)
         {
-            SteamNetz.Melden(new LobbyDataUpdate_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID, m_ulSteamIDMember = steamIDLobby.m_SteamID, m_bSuccess = 1 });
+            SteamNetz.Melden(new LobbyDataUpdate_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID });
             return true;
         }
 
@@ -139,8 +139,8 @@ namespace Steamworks
             ulong id = steamIDLobby.m_SteamID;
             bool da = SteamNetz.Aendern(id, l => { if (!l.Mitglieder.Contains(SteamNetz.Ich)) l.Mitglieder.Add(SteamNetz.Ich); }) != null;
             if (da) SteamNetz.aktuelleLobby = id;
-            SteamNetz.Melden(new LobbyEnter_t { m_ulSteamIDLobby = id, m_EChatRoomEnterResponse = da ? 1u : 2u });
-            if (da) SteamNetz.Melden(new LobbyDataUpdate_t { m_ulSteamIDLobby = id, m_ulSteamIDMember = SteamNetz.Ich, m_bSuccess = 1 });
+            SteamNetz.Melden(new LobbyEnter_t { m_ulSteamIDLobby = id });
+            if (da) SteamNetz.Melden(new LobbyDataUpdate_t { m_ulSteamIDLobby = id });
         }
     }
 

@@ -43,8 +43,6 @@ namespace UnityEngine
         public Transform transform { get; internal set; }
         public GameObject gameObject => this;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -88,11 +86,11 @@ namespace UnityEngine
         }
 
         public T GetComponentInChildren<T>() =>
-            Laufzeit.Unterbaum(this).Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).FirstOrDefault(k => k != null);
+            Laufzeit.Vorordnung(this).Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).FirstOrDefault(k => k != null);
 
         // Unity's rules: active objects only; a name with '/' is a path, one starting with '/' from a root.
         public static GameObject Find(string name) =>
-            Laufzeit.Wurzeln().SelectMany(Laufzeit.Unterbaum).FirstOrDefault(o => o.activeInHierarchy && Laufzeit.PfadPasst(o, name));
+            Laufzeit.AlleObjekte().FirstOrDefault(o => o.activeInHierarchy && Laufzeit.PfadPasst(o, name));
     }
 
     public class Component : Object
@@ -102,9 +100,7 @@ namespace UnityEngine
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
-        public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
     }
 
     public class Behaviour : Component
@@ -122,8 +118,6 @@ namespace UnityEngine
                 if (go != null) Laufzeit.Abgleichen(go);
             }
         }
-
-        public bool isActiveAndEnabled => gemeldet;
     }
 
     public class MonoBehaviour : Behaviour
@@ -133,7 +127,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) =>
             Laufzeit.aufrufe.Add(new Laufzeit.Aufruf { ziel = this, methode = methodName, zeit = Time.time + time, wiederholung = repeatRate });
 
-        public void CancelInvoke() => Laufzeit.aufrufe.RemoveAll(a => a.ziel == (object)this);
         public void CancelInvoke(string methodName) => Laufzeit.aufrufe.RemoveAll(a => a.ziel == (object)this && a.methode == methodName);
 
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -153,9 +146,7 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
-        public Transform parent { get => eltern; set => SetParent(value); }
-        public int childCount => kinder.Count;
-        public Transform GetChild(int index) => kinder[index];
+        public Transform parent => eltern;
 
         public Vector3 position
         {
@@ -170,7 +161,6 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles => rotation.eulerAngles;
-        public Vector3 forward => rotation * Vector3.forward;
 
         public void SetParent(Transform p) => SetParent(p, true);
 
@@ -289,7 +279,6 @@ namespace UnityEngine
         public static Color white => new(1, 1, 1);
         public static Color green => new(0, 1, 0);
         public static Color red => new(1, 0, 0);
-        public static Color black => new(0, 0, 0);
         public static bool operator ==(Color p, Color q) => p.r == q.r && p.g == q.g && p.b == q.b && p.a == q.a;
         public static bool operator !=(Color p, Color q) => !(p == q);
         public override bool Equals(object o) => o is Color c && c == this;
@@ -305,7 +294,6 @@ namespace UnityEngine
     {
         static readonly System.Random zufall = new();
         public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : zufall.Next(minInclusive, maxExclusive);
-        public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)zufall.NextDouble() * (maxInclusive - minInclusive);
     }
 
     public static class Time
@@ -315,7 +303,7 @@ namespace UnityEngine
         public static int frameCount { get; internal set; }
     }
 
-    public enum KeyCode { None, Space, Return, Escape, W, A, S, D }
+    public enum KeyCode { None, Space }
 
     public static class Input
     {
@@ -331,11 +319,7 @@ namespace UnityEngine
     {
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
 
-        public static bool fullScreen
-        {
-            get => fullScreenMode != FullScreenMode.Windowed;
-            set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
-        }
+        public static bool fullScreen => fullScreenMode != FullScreenMode.Windowed;
     }
 
     public static class Application
@@ -359,7 +343,6 @@ namespace UnityEngine
     {
         internal readonly SortedDictionary<string, Vector2> versaetze = new();
         public void SetTextureOffset(string name, Vector2 value) => versaetze[name] = value;
-        public Vector2 GetTextureOffset(string name) => versaetze.TryGetValue(name, out Vector2 v) ? v : default;
     }
 
     public class Renderer : Component
@@ -373,22 +356,19 @@ namespace UnityEngine
 
     public class Collider : Component { }
 
-    public enum CollisionFlags { None = 0, Below = 4 }
-
     // Moves the transform; the ground is at y = 0. velocity comes from the last move.
     public class CharacterController : Collider
     {
         public Vector3 velocity { get; private set; }
         public bool isGrounded { get; private set; }
 
-        public CollisionFlags Move(Vector3 motion)
+        public void Move(Vector3 motion)
         {
             Vector3 alt = transform.position, neu = alt + motion;
             if (neu.y < 0f) neu.y = 0f;
             isGrounded = neu.y <= 0f;
             velocity = Time.deltaTime > 0f ? (neu - alt) / Time.deltaTime : Vector3.zero;
             transform.position = neu;
-            return isGrounded ? CollisionFlags.Below : CollisionFlags.None;
         }
     }
 
@@ -470,7 +450,6 @@ namespace UnityEngine
         public static bool Beendet { get; private set; }
 
         public static void SzeneRegistrieren(string name, Action bauen) => szenen[name] = bauen;
-        public static bool SzeneBekannt(string name) => szenen.ContainsKey(name);
         public static void SzeneLaden(string name) => zuLadendeSzene = name;
 
         /// <summary>Objects built inside get no messages and are not found; prefabs are built so.</summary>
@@ -502,10 +481,8 @@ namespace UnityEngine
 
         public static IEnumerable<GameObject> Wurzeln() => objekte.Where(o => o.transform.parent == null && o.ImSpiel).ToList();
 
-        public static IEnumerable<GameObject> Unterbaum(GameObject o) => Vorordnung(o);
-
         // preorder: parents before their children, siblings in order
-        static List<GameObject> Vorordnung(GameObject o)
+        internal static List<GameObject> Vorordnung(GameObject o)
         {
             var liste = new List<GameObject> { o };
             foreach (Transform kind in o.transform.kinder.ToList()) liste.AddRange(Vorordnung(kind.gameObject));
@@ -786,7 +763,7 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject Verdeckt(GameObject ziel)
+        static GameObject Verdeckt(GameObject ziel)
         {
             List<GameObject> alle = AlleObjekte();
             List<GameObject> eigene = Vorordnung(ziel);

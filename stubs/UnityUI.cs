@@ -8,17 +8,10 @@ using System.Reflection;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-
     public class UnityEvent
     {
         // What the Inspector wires: a target, a method by name and its fixed arguments.
         List<(Object ziel, string methode, object[] argumente)> verbunden = new();
-        readonly List<UnityAction> zuhoerer = new();
-
-        public void AddListener(UnityAction call) => zuhoerer.Add(call);
-        public void RemoveListener(UnityAction call) => zuhoerer.Remove(call);
-
         /// <summary>Stand-in for a handler wired in the Inspector; Instantiate points it at the copy.</summary>
         public void Verbinden(Object ziel, string methode, params object[] argumente) => verbunden.Add((ziel, methode, argumente));
 
@@ -34,7 +27,6 @@ namespace UnityEngine.Events
             foreach (var (ziel, methode, argumente) in verbunden.ToList())
                 ziel.GetType().GetMethod(methode, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
                     argumente.Select(a => a.GetType()).ToArray(), null).Invoke(ziel, argumente);
-            foreach (UnityAction aufruf in zuhoerer.ToList()) aufruf();
         }
     }
 }

@@ -49,6 +49,8 @@ public class SteamTests : IDisposable
         using var anna = Starten("Anna");
         anna.Tippe("klicke HostSteamBTN");
         anna.WarteAuf("EinladenButton [Einladen] gesperrt");
+        anna.Tippe("deute 0");
+        anna.Warte(_ => anna.Log.Contains("Nicht auf den Namen"), "kein Umschalten neben dem Namen");
         anna.Tippe("deute 0/TextNameFreund");
         anna.WarteAuf("TextNameFreund \"Ben\" (grün)", "EinladenButton [Einladen]\n");
         anna.Tippe("deute 0/TextNameFreund");
