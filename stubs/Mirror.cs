@@ -196,7 +196,6 @@ namespace Mirror
         {
             NetworkBehaviour nb = Verhalten[index];
             MethodInfo m = nb.GetType().GetMethod(methode, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            ParameterInfo[] parameter = m.GetParameters();
             if (m.GetCustomAttribute<TargetRpcAttribute>() != null)
                 argumente = new object[] { absender is NetworkConnectionToClient k ? k : null }.Concat(argumente).ToArray();
             NetworkBehaviour.eingehend = (nb, methode);
@@ -373,7 +372,7 @@ namespace Mirror
         internal static void Bereit(NetworkConnectionToClient conn)
         {
             conn.bereit = true;
-            foreach (NetworkIdentity id in spawned.Values.Where(_ => conn is not LocalConnectionToClient).ToList())
+            foreach (NetworkIdentity id in spawned.Values.ToList())
                 conn.Senden(Nachricht.Bauen(Art.Erzeugen, id.netId, id.vorlage, false, id.Zustand()));
             Laufzeit.Geschuetzt(() => manager.OnServerAddPlayer(conn));
         }
@@ -418,6 +417,7 @@ namespace Mirror
             hoerer.Stop();
             transport.LauschtNichtMehr();
             localConnection = null;
+            naechsteNetId = 1;
             active = false;
         }
     }

@@ -15,12 +15,7 @@ public class GalgenspielTests
         public Runde(int anzahl)
         {
             alle = Enumerable.Range(0, anzahl).Select(_ => new Spieler()).ToArray();
-            try { Beginnen(); }
-            catch
-            {
-                Dispose();
-                throw;
-            }
+            Spieler.Versuchen(this, r => r.Beginnen());
         }
 
         void Beginnen()

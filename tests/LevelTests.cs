@@ -18,8 +18,11 @@ public class LevelTests
     static Spieler Allein(string level)
     {
         var host = new Spieler();
-        host.Tippe("klicke HostLANBTN");
-        Starten(host, level);
+        Spieler.Versuchen(host, h =>
+        {
+            h.Tippe("klicke HostLANBTN");
+            Starten(h, level);
+        });
         return host;
     }
 

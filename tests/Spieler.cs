@@ -31,7 +31,18 @@ sealed class Spieler : IDisposable
         prozess.ErrorDataReceived += (_, e) => { lock (log) log.Append(e.Data).Append('\n'); };
         prozess.BeginOutputReadLine();
         prozess.BeginErrorReadLine();
-        WarteAuf("=== Bildschirm: LogInMenue");
+        Versuchen(this, s => s.WarteAuf("=== Bildschirm: LogInMenue"));
+    }
+
+    /// <summary>Runs the steps; if they fail the players' programs end, so that no port stays taken.</summary>
+    public static void Versuchen<T>(T spieler, Action<T> schritte) where T : IDisposable
+    {
+        try { schritte(spieler); }
+        catch
+        {
+            spieler.Dispose();
+            throw;
+        }
     }
 
     public string Ausgabe { get { lock (ausgabe) return ausgabe.ToString(); } }

@@ -13,7 +13,7 @@ public class SteamTests : IDisposable
     Spieler Starten(string name)
     {
         var spieler = new Spieler(name, ordner);
-        spieler.WarteAuf("SteamAnzeige <gruen>");
+        Spieler.Versuchen(spieler, s => s.WarteAuf("SteamAnzeige <gruen>"));
         return spieler;
     }
 
