@@ -128,10 +128,11 @@ public class HostClientPanel : MonoBehaviour
         {
             Debug.Log("Fehler: Es wurde versucht innerhalb des LAN mehrere Server zu eröffnen. Socketfehler");
             
-            // Falls back to joining the running host, but the exception is rethrown, so the lobby
-            // panel below is not shown on that path.
+            // Falls back to joining the running host as a guest; the lobby panel below then shows
+            // as it does for a guest.
+            UISteuerung.MeineInstanz.SetBinIchDerServer(false);
+            GameManager.MeineInstanz.SetMeineSpielArt(GameManager.SpielArt.lanClient);
             MeinNetzwerkManager.MeineInstanz.StartClient(); // Wenn schon ein Host läuft, wird der Client verbunden.
-            throw;
         }
         
 

@@ -67,7 +67,13 @@ public class LanTests
         erster.WarteAuf(Host);
         zweiter.Tippe("klicke HostLANBTN");
         erster.WarteAuf(Host, Gast);
-        Assert.Contains("Address already in use", zweiter.Log);
+        Assert.DoesNotContain("StartBTN", zweiter.WarteAuf(Host, Gast, "ZurueckBTN [Zurück]"));
+        Assert.Contains("mehrere Server zu eröffnen", zweiter.Log);
+        erster.Tippe("klicke NachRechtsBTN");
+        zweiter.WarteAuf("SpielAuswahlBild <Landschaft>");
+        zweiter.Tippe("klicke ZurueckBTN");
+        zweiter.Warte(b => b.Contains("HostLANBTN") && !b.Contains("LobbyPanel"), "das Menü beim zweiten");
+        erster.Warte(b => b.Contains(Host) && !b.Contains(Gast), "die Lobby ohne den zweiten");
     }
 
     [Fact]
