@@ -69,9 +69,9 @@ public class SpielFigurSteuerung : NetworkBehaviour
         xRotation -= maus_Y;
         xRotation = Mathf.Clamp( xRotation, -90f, 90f);
 
-        // Pitch goes on this transform, yaw on playerBody, so looking up and down never tilts the
-        // movement direction.
-        transform.localRotation = Quaternion.Euler( xRotation, 0 , 0);
+        // Pitch goes on the camera, yaw on playerBody (the figure that walks), so looking up and
+        // down never tilts the movement direction.
+        meineCamera.transform.localRotation = Quaternion.Euler( xRotation, 0 , 0);
         playerBody.Rotate(Vector3.up * maus_X);
     }
 

@@ -89,10 +89,9 @@ public class LanTests
             host.Tippe("klicke NachRechtsBTN", "klicke NachRechtsBTN");
             host.WarteAuf("SpielAuswahlBild <Landschaft>");
             gast.WarteAuf("SpielAuswahlBild <Landschaft>");
-            gast.Tippe("klicke NachLinksBTN", "klicke NachLinksBTN", "warte 0.5", "zeige");
-            gast.WarteAufMeldung("> zeige");
-            Assert.Contains("SpielAuswahlBild <Landschaft>", host.Bildschirm + gast.Bildschirm);
-            Assert.DoesNotContain("<Galgenspiel>", host.Bildschirm + gast.Bildschirm);
+            string bilder = gast.Zeige("klicke NachLinksBTN", "klicke NachLinksBTN", "warte 0.5") + host.Bildschirm;
+            Assert.Contains("SpielAuswahlBild <Landschaft>", bilder);
+            Assert.DoesNotContain("<Galgenspiel>", bilder);
         }
     }
 

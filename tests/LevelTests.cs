@@ -50,18 +50,20 @@ public class LevelTests
             Assert.Contains(Spielerfigur(gastStart, true), SpawnPunkte);
             Assert.Equal("(0.00, 0.00, 0.00)", Spielerfigur(gastStart, false));
 
-            host.Tippe("achse Vertical 1", "warte 0.5", "achse Vertical 0", "maus 45 0", "warte 0.5", "zeige");
-            host.WarteAufMeldung("> zeige");
-            string bild = host.Warte(b => b.Contains("Kamera Kamera an Drehung (0.00, 90.00, 0.00)"), "die gedrehte Kamera");
-            float[] start = Vektor("bei " + Spielerfigur(hostStart, true), "bei"), jetzt = Vektor("bei " + Spielerfigur(bild, true), "bei");
-            Assert.Equal(start[0], jetzt[0]);
-            Assert.True(jetzt[2] > start[2] + 3, "vorwärts bewegt: " + jetzt[2]);
-            Assert.Equal(0f, jetzt[1]);
+            // turned right by 90 degrees the figure walks along +x; looking up changes neither direction nor speed
+            string gedreht = host.Zeige("maus 45 0", "achse Vertical 1", "warte 0.5", "achse Vertical 0");
+            string hoch = host.Zeige("maus 0 30", "achse Vertical 1", "warte 0.5", "achse Vertical 0");
+            Assert.Contains("Kamera Kamera an Drehung (0.00, 90.00, 0.00)", gedreht);
+            Assert.Contains("Kamera Kamera an Drehung (300.00, 90.00, 0.00)", hoch);
+            float[] start = Vektor("bei " + Spielerfigur(hostStart, true), "bei"), mitte = Vektor("bei " + Spielerfigur(gedreht, true), "bei"),
+                jetzt = Vektor("bei " + Spielerfigur(hoch, true), "bei");
+            Assert.Equal(new[] { start[1], start[2], start[1], start[2] }, new[] { mitte[1], mitte[2], jetzt[1], jetzt[2] });
+            Assert.True(mitte[0] > start[0] + 3, "entlang x gelaufen: " + mitte[0]);
+            Assert.Equal(mitte[0] - start[0], jetzt[0] - mitte[0], 1f);
 
-            gast.Tippe("zeige");
-            gast.WarteAufMeldung("> zeige");
-            Assert.Equal("(0.00, 0.00, 0.00)", Spielerfigur(gast.Bildschirm, false));
-            Assert.Contains("Kamera Kamera aus Drehung (0.00, 0.00, 0.00)", gast.Bildschirm);
+            string gastBild = gast.Zeige();
+            Assert.Equal("(0.00, 0.00, 0.00)", Spielerfigur(gastBild, false));
+            Assert.Contains("Kamera Kamera aus Drehung (0.00, 0.00, 0.00)", gastBild);
         }
     }
 
@@ -84,9 +86,7 @@ public class LevelTests
         using (var landschaft = Allein("Landschaft"))
         {
             float[] vorher = Vektor(Zeile(landschaft.WarteAuf("Truhe bei", "Material Truhe"), "Wasser"), "_MainTex-Versatz");
-            landschaft.Tippe("warte 1", "zeige");
-            landschaft.WarteAufMeldung("> zeige");
-            float[] nachher = Vektor(Zeile(landschaft.Bildschirm, "Wasser"), "_MainTex-Versatz");
+            float[] nachher = Vektor(Zeile(landschaft.Zeige("warte 1"), "Wasser"), "_MainTex-Versatz");
             Assert.True(nachher[0] == 0 && nachher[1] > vorher[1], "Wasser zieht entlang y");
         }
         using var villa = Allein("GeisterVilla");

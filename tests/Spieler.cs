@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -77,6 +78,18 @@ sealed class Spieler : IDisposable
             Thread.Sleep(50);
         }
         throw new Xunit.Sdk.XunitException("Nicht erschienen: " + was + "\n" + Bildschirm + "\n--- Ausgabe (Ende) ---\n" + Ende(Ausgabe, 3000) + "\n--- Log (Ende) ---\n" + Ende(Log, 3000));
+    }
+
+    /// <summary>Types the commands and "zeige", and returns the screen printed for that "zeige".</summary>
+    public string Zeige(params string[] befehle)
+    {
+        const string Muster = @"^> zeige\n(=== Bildschirm:[\s\S]*?\n)===\n";
+        int vorher = Regex.Matches(Ausgabe, Muster, RegexOptions.Multiline).Count;
+        Tippe(befehle.Append("zeige").ToArray());
+        string bild = "";
+        Warte(_ => Regex.Matches(Ausgabe, Muster, RegexOptions.Multiline) is var treffer && treffer.Count > vorher
+            && (bild = treffer[vorher].Groups[1].Value) != "", "der Bildschirm zu „zeige“");
+        return bild;
     }
 
     public string WarteAuf(params string[] texte) => Warte(b => texte.All(b.Contains), string.Join(" / ", texte));

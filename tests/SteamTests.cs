@@ -80,9 +80,8 @@ public class SteamTests : IDisposable
     public void OhneOffeneLobbyBleibtDieListeLeer()
     {
         using var ben = Starten("Ben");
-        ben.Tippe("klicke ClientSteamBTN", "warte 1", "zeige");
-        ben.WarteAufMeldung("> zeige");
-        string bild = ben.WarteAuf("\"Bitte wähle eine SteamLobby.\"");
+        string bild = ben.Zeige("klicke ClientSteamBTN", "warte 1");
+        Assert.Contains("\"Bitte wähle eine SteamLobby.\"", bild);
         Assert.DoesNotContain("LobbyEintrag", bild);
     }
 }
