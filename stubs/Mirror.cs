@@ -100,7 +100,7 @@ namespace Mirror
 
     enum Art : byte { Bereit, Erzeugen, Entfernen, Cmd, Rpc, SyncVar, Szene }
 
-    /// <summary>Messages: a kind, then ints, strings, bools and arrays of them.</summary>
+    /// <summary>Messages: a kind, then ints, floats, strings, bools and arrays of them.</summary>
     internal static class Nachricht
     {
         internal static byte[] Bauen(Art art, params object[] werte)
@@ -120,6 +120,7 @@ namespace Mirror
                 case null: w.Write('n'); break;
                 case int i: w.Write('i'); w.Write(i); break;
                 case uint u: w.Write('u'); w.Write(u); break;
+                case float f: w.Write('f'); w.Write(f); break;
                 case bool b: w.Write('b'); w.Write(b); break;
                 case string s: w.Write('s'); w.Write(s); break;
                 case Array feld:
@@ -147,6 +148,7 @@ namespace Mirror
             {
                 case 'i': return r.ReadInt32();
                 case 'u': return r.ReadUInt32();
+                case 'f': return r.ReadSingle();
                 case 'b': return r.ReadBoolean();
                 case 's': return r.ReadString();
                 case 'a':
@@ -293,6 +295,43 @@ namespace Mirror
             string haken = GetType().GetField(feldName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetCustomAttribute<SyncVarAttribute>().hook;
             if (!string.IsNullOrEmpty(haken))
                 Laufzeit.Geschuetzt(() => GetType().GetMethod(haken, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(this, new[] { alt, neu }));
+        }
+    }
+
+    /// <summary>Mirror's NetworkTransform as the playerPrefab uses it, with client authority only: the
+    /// owner sends its position and turn when they have changed, at most every syncInterval; the
+    /// server hands them on to that figure's copies on every other client.</summary>
+    public class NetworkTransform : NetworkBehaviour
+    {
+        public float syncInterval = 0.1f;
+        float naechsteSendung;
+        float[] gesendet;
+
+        void Update()
+        {
+            if (!hasAuthority || Time.time < naechsteSendung) return;
+            naechsteSendung = Time.time + syncInterval;
+            Vector3 p = transform.position;
+            Quaternion r = transform.rotation;
+            float[] lage = { p.x, p.y, p.z, r.x, r.y, r.z, r.w };
+            if (gesendet != null && lage.SequenceEqual(gesendet)) return;
+            gesendet = lage;
+            CmdLage(lage);
+        }
+
+        [Command]
+        void CmdLage(float[] lage)
+        {
+            if (Command(nameof(CmdLage), lage)) return;
+            RpcLage(lage);
+        }
+
+        [ClientRpc]
+        void RpcLage(float[] lage)
+        {
+            if (ClientRpc(nameof(RpcLage), lage) || hasAuthority) return;
+            transform.position = new Vector3(lage[0], lage[1], lage[2]);
+            transform.rotation = new Quaternion(lage[3], lage[4], lage[5], lage[6]);
         }
     }
 

@@ -26,9 +26,9 @@ public class LevelTests
         return host;
     }
 
-    // Position of the figure whose camera is on (the own one) or off (the other player's copy).
+    // Position and turn of the figure whose camera is on (the own one) or off (another player's copy).
     static string Spielerfigur(string bild, bool eigene) =>
-        Regex.Match(bild, @"Spieler\(Clone\) bei (\(.*?\)).*\n  Koerper\n    Kamera Kamera " + (eigene ? "an" : "aus")).Groups[1].Value;
+        Regex.Match(bild, @"Spieler\(Clone\) bei (\(.*?\) Drehung \(.*?\))\n  Koerper\n    Kamera Kamera " + (eigene ? "an" : "aus")).Groups[1].Value;
 
     static string Zeile(string bild, string name) => bild.Split('\n').First(z => z.TrimStart().StartsWith(name + " "));
 
@@ -37,33 +37,39 @@ public class LevelTests
             .Where(g => g.Success).Select(g => float.Parse(g.Value, CultureInfo.InvariantCulture)).ToArray();
 
     [Fact]
-    public void SpielerfigurenStartenAnSpawnpunktenUndNurDieEigeneFolgtDerEingabe()
+    public void EigeneFigurStartetAmSpawnpunktUndLaeuftWohinSieSchaut()
+    {
+        using var host = Allein("Landschaft");
+        string start = host.WarteAuf("Kamera Kamera an");
+        Assert.Contains(Spielerfigur(start, true).Split(" Drehung")[0], SpawnPunkte);
+
+        // turned right by 90 degrees the figure walks along +x; looking up changes neither direction nor speed
+        string gedreht = host.Zeige("maus 45 0", "achse Vertical 1", "warte 0.5", "achse Vertical 0");
+        string hoch = host.Zeige("maus 0 30", "achse Vertical 1", "warte 0.5", "achse Vertical 0");
+        Assert.Contains("Kamera Kamera an Drehung (0.00, 90.00, 0.00)", gedreht);
+        Assert.Contains("Kamera Kamera an Drehung (300.00, 90.00, 0.00)", hoch);
+        float[] vorher = Vektor("bei " + Spielerfigur(start, true), "bei"), mitte = Vektor("bei " + Spielerfigur(gedreht, true), "bei"),
+            jetzt = Vektor("bei " + Spielerfigur(hoch, true), "bei");
+        Assert.Equal(new[] { vorher[1], vorher[2], vorher[1], vorher[2] }, new[] { mitte[1], mitte[2], jetzt[1], jetzt[2] });
+        Assert.True(mitte[0] > vorher[0] + 3, "entlang x gelaufen: " + mitte[0]);
+        Assert.Equal(mitte[0] - vorher[0], jetzt[0] - mitte[0], 1f);
+    }
+
+    [Fact]
+    public void JederSiehtDieFigurenDerAnderenWoSieStehen()
     {
         var (host, gast) = LanTests.Lobby();
         using (host)
         using (gast)
         {
             Starten(host, "Landschaft");
-            string hostStart = host.WarteAuf("Kamera Kamera an");
-            string gastStart = gast.WarteAuf("=== Bildschirm: Landschaft", "Kamera Kamera an");
-            Assert.Contains(Spielerfigur(hostStart, true), SpawnPunkte);
-            Assert.Contains(Spielerfigur(gastStart, true), SpawnPunkte);
-            Assert.Equal("(0.00, 0.00, 0.00)", Spielerfigur(gastStart, false));
-
-            // turned right by 90 degrees the figure walks along +x; looking up changes neither direction nor speed
-            string gedreht = host.Zeige("maus 45 0", "achse Vertical 1", "warte 0.5", "achse Vertical 0");
-            string hoch = host.Zeige("maus 0 30", "achse Vertical 1", "warte 0.5", "achse Vertical 0");
-            Assert.Contains("Kamera Kamera an Drehung (0.00, 90.00, 0.00)", gedreht);
-            Assert.Contains("Kamera Kamera an Drehung (300.00, 90.00, 0.00)", hoch);
-            float[] start = Vektor("bei " + Spielerfigur(hostStart, true), "bei"), mitte = Vektor("bei " + Spielerfigur(gedreht, true), "bei"),
-                jetzt = Vektor("bei " + Spielerfigur(hoch, true), "bei");
-            Assert.Equal(new[] { start[1], start[2], start[1], start[2] }, new[] { mitte[1], mitte[2], jetzt[1], jetzt[2] });
-            Assert.True(mitte[0] > start[0] + 3, "entlang x gelaufen: " + mitte[0]);
-            Assert.Equal(mitte[0] - start[0], jetzt[0] - mitte[0], 1f);
-
-            string gastBild = gast.Zeige();
-            Assert.Equal("(0.00, 0.00, 0.00)", Spielerfigur(gastBild, false));
-            Assert.Contains("Kamera Kamera aus Drehung (0.00, 0.00, 0.00)", gastBild);
+            gast.WarteAuf("=== Bildschirm: Landschaft");
+            host.Tippe("maus 30 0", "achse Vertical 1", "warte 0.5", "achse Vertical 0");
+            gast.Tippe("maus -20 0", "achse Horizontal 1", "warte 0.3", "achse Horizontal 0");
+            string hostFigur = Spielerfigur(host.Zeige("warte 0.8"), true), gastFigur = Spielerfigur(gast.Zeige("warte 0.8"), true);
+            Assert.DoesNotContain("Drehung (0.00, 0.00, 0.00)", hostFigur + gastFigur);
+            gast.Warte(b => Spielerfigur(b, false) == hostFigur, "die Figur des Hosts wie bei ihm: " + hostFigur, 2);
+            host.Warte(b => Spielerfigur(b, false) == gastFigur, "die Figur des Gasts wie bei ihm: " + gastFigur, 2);
         }
     }
 
