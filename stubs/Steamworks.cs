@@ -2,7 +2,7 @@
 // Valve's or Steamworks.NET's code: a plain replacement written for this project with only the
 // members that src/ uses. Steam "runs" when STEAM_BENUTZER names the signed-in user; the state that
 // the players on this machine share (users, lobbies, where a player's server listens, invitations)
-// lives in the folder STEAM_ORDNER. The users who have run here are each other's friends.
+// lives in the folder STEAM_ORDNER. STEAM_FREUNDE names the user's friends, fixed while it runs.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -79,10 +79,10 @@ namespace Steamworks
         // Nicknames are not kept here; the friend's persona name stands for one.
         public static string GetPlayerNickname(CSteamID steamIDPlayer) => SteamNetz.Name(steamIDPlayer.m_SteamID);
         public static string GetFriendPersonaName(CSteamID steamIDFriend) => SteamNetz.Name(steamIDFriend.m_SteamID);
-        public static int GetFriendCount(EFriendFlags iFriendFlags) => SteamNetz.Freunde().Count;
-        public static CSteamID GetFriendByIndex(int iFriend, EFriendFlags iFriendFlags) => new(SteamNetz.Freunde().ElementAtOrDefault(iFriend));
+        public static int GetFriendCount(EFriendFlags iFriendFlags) => SteamNetz.freunde.Count;
+        public static CSteamID GetFriendByIndex(int iFriend, EFriendFlags iFriendFlags) => new(SteamNetz.freunde.ElementAtOrDefault(iFriend).id);
 
-        /// <summary>The friend gets LobbyInvite_t for the lobby this user is in.</summary>
+        /// <summary>The friend gets LobbyInvite_t for the lobby this user is in, once its copy runs.</summary>
         public static bool InviteUserToGame(CSteamID steamIDFriend, string pchConnectString)
         {
             string post = Directory.CreateDirectory(SteamNetz.Pfad("post", steamIDFriend.ToString())).FullName;
@@ -98,10 +98,10 @@ namespace Steamworks
 
         public static void AddRequestLobbyListResultCountFilter(int cMaxResults) => anzahlFilter = cMaxResults;
 
-        /// <summary>Open lobbies of players still running, up to the count filter.</summary>
+        /// <summary>Open lobbies whose owner's program that made them still runs, up to the count filter.</summary>
         public static void RequestLobbyList()
         {
-            gefunden = SteamNetz.Lobbys().Where(l => l.Typ == (int)ELobbyType.k_ELobbyTypePublic && SteamNetz.Laeuft(l.Besitzer))
+            gefunden = SteamNetz.Lobbys().Where(l => l.Typ == (int)ELobbyType.k_ELobbyTypePublic && SteamNetz.Laeuft(l.Besitzer) && SteamNetz.Pid(l.Besitzer) == l.Pid)
                 .Select(l => l.Id).Take(anzahlFilter).ToList();
             SteamNetz.Melden(new LobbyMatchList_t { m_nLobbiesMatching = (uint)gefunden.Count });
             anzahlFilter = 50;
@@ -122,7 +122,7 @@ namespace Steamworks
 
         public static void CreateLobby(ELobbyType eLobbyType, int cMaxMembers)
         {
-            var lobby = new SteamNetz.LobbyDaten { Id = 109775240000000000UL + (ulong)(DateTime.UtcNow.Ticks % 1000000000000), Besitzer = SteamNetz.Ich, Typ = (int)eLobbyType };
+            var lobby = new SteamNetz.LobbyDaten { Id = 109775240000000000UL + (ulong)(DateTime.UtcNow.Ticks % 1000000000000), Besitzer = SteamNetz.Ich, Pid = Environment.ProcessId, Typ = (int)eLobbyType };
             lobby.Mitglieder.Add(SteamNetz.Ich);
             SteamNetz.Aendern(lobby.Id, l => { }, lobby);
             SteamNetz.aktuelleLobby = lobby.Id;
@@ -158,6 +158,7 @@ namespace Steamworks
         {
             public ulong Id { get; set; }
             public ulong Besitzer { get; set; }
+            public int Pid { get; set; }
             public int Typ { get; set; }
             public List<ulong> Mitglieder { get; set; } = new();
             public Dictionary<string, string> Daten { get; set; } = new();
@@ -175,15 +176,24 @@ namespace Steamworks
 
         public static ulong Ich { get; } = Anmelden(Environment.GetEnvironmentVariable("STEAM_BENUTZER"));
 
+        // The friends that STEAM_FREUNDE names, in its order; known by name before they have ever run.
+        internal static readonly List<(ulong id, string name)> freunde = (Environment.GetEnvironmentVariable("STEAM_FREUNDE") ?? "")
+            .Split(',', StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries).Select(n => (SteamId(n), n)).ToList();
+
         internal static string Pfad(params string[] teile) => Path.Combine(new[] { ordner }.Concat(teile).ToArray());
 
         // A stable SteamID for each user name.
+        static ulong SteamId(string name)
+        {
+            ulong hash = 14695981039346656037UL;
+            foreach (char c in name) hash = (hash ^ c) * 1099511628211UL;
+            return 76561197960265728UL + hash % 1000000000UL;
+        }
+
         static ulong Anmelden(string name)
         {
             if (string.IsNullOrEmpty(name)) return 0;
-            ulong hash = 14695981039346656037UL;
-            foreach (char c in name) hash = (hash ^ c) * 1099511628211UL;
-            ulong id = 76561197960265728UL + hash % 1000000000UL;
+            ulong id = SteamId(name);
             Schreiben(Pfad("benutzer", id.ToString()), new Benutzer { Name = name, Pid = Environment.ProcessId });
             return id;
         }
@@ -232,10 +242,8 @@ namespace Steamworks
             ? Directory.GetFiles(Pfad("lobbys")).Where(d => ulong.TryParse(Path.GetFileName(d), out _)).Select(d => Lesen<LobbyDaten>(d)).Where(l => l != null).OrderBy(l => l.Id)
             : Enumerable.Empty<LobbyDaten>();
 
-        internal static string Name(ulong id) => BenutzerDaten(id)?.Name ?? "";
-
-        internal static List<ulong> Freunde() => Directory.GetFiles(Pfad("benutzer")).Select(Path.GetFileName)
-            .Where(n => ulong.TryParse(n, out _)).Select(ulong.Parse).Where(id => id != Ich).OrderBy(id => id).ToList();
+        internal static string Name(ulong id) => BenutzerDaten(id)?.Name ?? freunde.FirstOrDefault(f => f.id == id).name ?? "";
+        internal static int Pid(ulong id) => BenutzerDaten(id)?.Pid ?? 0;
 
         internal static bool Laeuft(ulong id)
         {

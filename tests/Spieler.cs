@@ -16,7 +16,7 @@ sealed class Spieler : IDisposable
     readonly Process prozess;
     readonly StringBuilder ausgabe = new(), log = new();
 
-    public Spieler(string steamBenutzer = "", string steamOrdner = "")
+    public Spieler(string steamBenutzer = "", string steamOrdner = "", string steamFreunde = "")
     {
         var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Start.dll"))
         {
@@ -27,6 +27,7 @@ sealed class Spieler : IDisposable
         };
         start.Environment["STEAM_BENUTZER"] = steamBenutzer;
         start.Environment["STEAM_ORDNER"] = steamOrdner;
+        start.Environment["STEAM_FREUNDE"] = steamFreunde;
         prozess = Process.Start(start);
         prozess.OutputDataReceived += (_, e) => { lock (ausgabe) ausgabe.Append(e.Data).Append('\n'); };
         prozess.ErrorDataReceived += (_, e) => { lock (log) log.Append(e.Data).Append('\n'); };

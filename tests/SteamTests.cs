@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class SteamTests : IDisposable
@@ -10,9 +11,9 @@ public class SteamTests : IDisposable
 
     public void Dispose() => Directory.Delete(ordner, true);
 
-    Spieler Starten(string name)
+    Spieler Starten(string name, string freunde = "")
     {
-        var spieler = new Spieler(name, ordner);
+        var spieler = new Spieler(name, ordner, freunde);
         Spieler.Versuchen(spieler, s => s.WarteAuf("SteamAnzeige <gruen>"));
         return spieler;
     }
@@ -31,11 +32,10 @@ public class SteamTests : IDisposable
     [Fact]
     public void SteamHostOeffnetLobbyMitFreunden()
     {
-        using var ben = Starten("Ben");
-        using var anna = Starten("Anna");
+        using var anna = Starten("Anna", "Ben, Carla");
         anna.Tippe("klicke HostSteamBTN");
         anna.WarteAuf("\"HOST Steam Verbindung wurde geöffnet. Steam-Freunde einladen...\"");
-        anna.WarteAuf("TextNameFreund \"(Host) Anna\"", "0\n          TextNameFreund \"Ben\"");
+        anna.WarteAuf("TextNameFreund \"(Host) Anna\"", "0\n          TextNameFreund \"Ben\"\n        1\n          TextNameFreund \"Carla\"");
         anna.WarteAuf("HinweisText \"Nordlicht's Lobby\"");
         JsonElement lobby = JsonDocument.Parse(File.ReadAllText(Directory.GetFiles(Path.Combine(ordner, "lobbys")).Single())).RootElement;
         Assert.Equal(SteamId("Anna"), lobby.GetProperty("Daten").GetProperty("HostAddress").GetString());
@@ -45,32 +45,39 @@ public class SteamTests : IDisposable
     [Fact]
     public void EingeladenerFreundTrittDerLobbyBei()
     {
+        using var anna = Starten("Anna", "Ben, Carla");
+        using var carla = Starten("Carla");
         using var ben = Starten("Ben");
-        using var anna = Starten("Anna");
         anna.Tippe("klicke HostSteamBTN");
         anna.WarteAuf("EinladenButton [Einladen] gesperrt");
-        anna.Tippe("deute 0");
+        anna.Tippe("deute 1");
         anna.Warte(_ => anna.Log.Contains("Nicht auf den Namen"), "kein Umschalten neben dem Namen");
-        anna.Tippe("deute 0/TextNameFreund");
-        anna.WarteAuf("TextNameFreund \"Ben\" (grün)", "EinladenButton [Einladen]\n");
-        anna.Tippe("deute 0/TextNameFreund");
-        anna.WarteAuf("TextNameFreund \"Ben\"\n", "EinladenButton [Einladen] gesperrt");
-        anna.Tippe("deute 0/TextNameFreund", "klicke EinladenButton");
-        ben.Warte(_ => ben.Log.Contains("SpielEinladung erhalten von:Anna"), "die Einladung im Log");
-        ben.Tippe("klicke ClientSteamBTN", "annehmen");
-        ben.WarteAuf("TextNameFreund \"(Host) Anna\"", "TextNameFreund \"Ben\"", "\"Lobby wurde erfolgreich betreten\"");
-        anna.WarteAuf("TextNameFreund \"(Host) Anna\"", "Spielerzeile(Clone)\n        TextNameFreund \"Ben\"");
+        anna.Tippe("deute 1/TextNameFreund");
+        anna.WarteAuf("TextNameFreund \"Carla\" (grün)", "EinladenButton [Einladen]\n");
+        anna.Tippe("deute 1/TextNameFreund");
+        anna.WarteAuf("TextNameFreund \"Carla\"\n", "EinladenButton [Einladen] gesperrt");
+        anna.Tippe("deute 1/TextNameFreund", "klicke EinladenButton");
+        carla.Warte(_ => carla.Log.Contains("SpielEinladung erhalten von:Anna"), "die Einladung im Log");
+        carla.Tippe("klicke ClientSteamBTN", "annehmen");
+        carla.WarteAuf("TextNameFreund \"(Host) Anna\"", "TextNameFreund \"Carla\"", "\"Lobby wurde erfolgreich betreten\"");
+        anna.WarteAuf("TextNameFreund \"(Host) Anna\"", "Spielerzeile(Clone)\n        TextNameFreund \"Carla\"");
+        Assert.DoesNotContain("SpielEinladung", ben.Log);
     }
 
     [Fact]
-    public void SteamBeitretenUeberDieLobbyliste()
+    public void SteamBeitretenUeberDieLobbylisteDieNurLaufendeLobbysZeigt()
     {
+        using (var beendet = Starten("Anna"))
+        {
+            beendet.Tippe("klicke HostSteamBTN");
+            beendet.WarteAuf("TextNameFreund \"(Host) Anna\"");
+        }
         using var anna = Starten("Anna");
         using var ben = Starten("Ben");
         anna.Tippe("klicke HostSteamBTN");
         anna.WarteAuf("TextNameFreund \"(Host) Anna\"");
-        ben.Tippe("klicke ClientSteamBTN");
-        ben.WarteAuf("LobbyName \"Nordlicht's Lobby\"");
+        string liste = ben.Zeige("klicke ClientSteamBTN", "warte 1");
+        Assert.Single(Regex.Matches(liste, "LobbyName \"Nordlicht's Lobby\""));
         ben.Tippe("klicke BeitretenBTN");
         ben.WarteAuf("TextNameFreund \"(Host) Anna\"", "TextNameFreund \"Ben\"");
         anna.WarteAuf("TextNameFreund \"(Host) Anna\"", "Spielerzeile(Clone)\n        TextNameFreund \"Ben\"");
