@@ -52,15 +52,15 @@ public class FigurSteuerung : MonoBehaviour
         // Keeps the previous vertical component; only x and z are replaced each frame.
         moveDirection = new Vector3(langsamereBewegung.x, moveDirection.y, langsamereBewegung.z);
 
-        // Fall amount for this frame uses the value accumulated before this frame's increment.
-        Vector3 aktuelleBewegungAufYAchse = new Vector3(0, -aktuelleSchwerkraft, 0);
+        // This frame's fall is the fall speed accumulated so far times the frame time.
+        Vector3 aktuelleBewegungAufYAchse = new Vector3(0, -aktuelleSchwerkraft * Time.deltaTime, 0);
 
-        // Never reset in the shown code, so the downward step grows every frame even while
-        // grounded; at 40 per second it reaches about 4 units per frame after 100 frames at 60
-        // fps.
+        // The fall speed grows by schwerkraft every second and starts anew once the figure stands
+        // on the ground.
         aktuelleSchwerkraft += (schwerkraft * Time.deltaTime);
 
         meinCharacterController.Move(aktuelleBewegungAufYAchse);
+        if (meinCharacterController.isGrounded) aktuelleSchwerkraft = 0f;
 
         //push function
         meinCharacterController.Move(moveDirection);

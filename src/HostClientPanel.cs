@@ -191,11 +191,13 @@ public class HostClientPanel : MonoBehaviour
         {
             steamAnzeige.GetComponent<Image>().sprite = gruen;
             // Steam components and infos are set up only once per panel visit; AufStartwerteSetzen
-            // resets this flag.
+            // resets this flag. A SteamManager already there is reused, not added again.
             if(steamInfosGeladen == false)
             {
                 MeinNetzwerkManager.MeineInstanz.gameObject.GetComponent<FizzySteamworks>().enabled = true;
-                MeinNetzwerkManager.MeineInstanz.gameObject.AddComponent<SteamManager>().enabled = true;               
+                if (!MeinNetzwerkManager.MeineInstanz.TryGetComponent(out SteamManager steamManager))
+                    steamManager = MeinNetzwerkManager.MeineInstanz.gameObject.AddComponent<SteamManager>();
+                steamManager.enabled = true;
                 MeinNetzwerkManager.MeineInstanz.gameObject.GetComponent<KcpTransport>().enabled = false;
                 MeinSteam.MeineInstanz.SteamInfosLaden();
                 steamInfosGeladen = true;

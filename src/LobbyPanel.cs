@@ -38,11 +38,16 @@ public class LobbyPanel : NetworkBehaviour
     #region -----------------Initialisierung die beim Panel-Einblenden ausgeführt werden--------------------
     private void LobbyPanelINIT()  
     {
+        // A menu reset still pending from leaving the last lobby must not close this one.
+        UISteuerung.MeineInstanz.CancelInvoke("UIInitialisieren");
         ansichtSteamfreunde.SetActive(false);
         Debug.Log("in LobbyPanel UISteuerung.MeineInstanz.GetBinIchDerServer()="+ UISteuerung.MeineInstanz.GetBinIchDerServer().ToString() + 
         "GameManager.MeineInstanz.GetMeineSpielArt()=" +GameManager.MeineInstanz.GetMeineSpielArt().ToString());
         // Only the hosts get start and level-selection buttons; clients just see the lobby list or
         // nothing extra.
+        btnStart.SetActive(false);
+        btnNachLinks.SetActive(false);
+        btnNachRechts.SetActive(false);
         switch (GameManager.MeineInstanz.GetMeineSpielArt())
         {
             case GameManager.SpielArt.steamHost:
@@ -103,8 +108,9 @@ public class LobbyPanel : NetworkBehaviour
         Debug.Log("in Lobbypanel Netzwerkmanager-Events werden eingebunden");
                 
         
-        // Each time a connection comes up another subscription is added, so the handler can run
-        // several times.
+        // Removed before it is added, so however many connections come up the handler is
+        // subscribed once.
+        MeinNetzwerkManager.MeineInstanz.OnIchBinAlsClientBeigetreten -= MeinNetzwerkManager_OnIchBinAlsClientBeigetreten;
         MeinNetzwerkManager.MeineInstanz.OnIchBinAlsClientBeigetreten += MeinNetzwerkManager_OnIchBinAlsClientBeigetreten;     
         
     }    

@@ -72,8 +72,8 @@ public class MeinNetzwerkManager : NetworkManager
     }
 
     /// <summary>
-    /// Adds FizzySteamworks together with SteamManager if missing, removes kcp, then puts Steam
-    /// into slot 0. Destroy is deferred until the end of the frame.
+    /// Adds FizzySteamworks together with SteamManager if missing, switches kcp off (it stays for a
+    /// later LAN game), then puts Steam into slot 0.
     /// </summary>
     public void SteamAlsTransportSetzen()
     {
@@ -87,11 +87,11 @@ public class MeinNetzwerkManager : NetworkManager
 
         }
 
-        // Steamtransport eingeschaltet von kcp Transport, lösche ihn
+        // Steamtransport eingeschaltet, kcp Transport ausschalten
 
         if (TryGetComponent<KcpTransport>(out _))
         {
-            Destroy(gameObject.GetComponent<KcpTransport>());
+            gameObject.GetComponent<KcpTransport>().enabled = false;
 
         }
 
@@ -158,16 +158,15 @@ public class MeinNetzwerkManager : NetworkManager
 
 
     /// <summary>
-    /// conn.identity is null for a client that never got a player object, such as one rejected
-    /// after the round started; the exception is logged and rethrown, so base.OnServerDisconnect is
-    /// skipped.
+    /// conn.identity is null for a client that never got a player object, such as one turned away
+    /// after the round started; no player has left then, and base.OnServerDisconnect still runs.
     /// </summary>
     public override void OnServerDisconnect(NetworkConnectionToClient conn) 
     {
         Debug.Log("Netzwerkmanager OnServerDisconnect Ein Client ist gegangen!");
         try
         {
-            OnEinClientIstGegangen?.Invoke(this, conn.identity.gameObject);
+            if (conn.identity != null) OnEinClientIstGegangen?.Invoke(this, conn.identity.gameObject);
         }
         catch (Exception)
         {
@@ -182,15 +181,16 @@ public class MeinNetzwerkManager : NetworkManager
     {
         // sobald die Szene im laufenden spiel wechselt, kann kein neuer Mensch mehr rein
         Debug.Log("OnServerConnect ");
-        // Late joiners are turned away while a round runs; if conn.identity is still null here,
-        // the exception is rethrown and base.OnServerConnect is not reached.
+        // Late joiners are turned away while a round runs. At connect time the client has no player
+        // object (conn.identity is null) that could tell it, so its connection is closed; its
+        // OnClientDisconnect then brings it back to the menu.
         if (GameManager.MeineInstanz.GetIstSpielGestartet())
         {
             try
             {
-                //Melde diesem einen Client, dass die Zeit von den anderen schon froszen wurde und das Spiel schon läuft
+                //Trenne diesen einen Client, weil die Zeit von den anderen schon froszen wurde und das Spiel schon läuft
                 // konnte ich nicht direkt ansprechen, weil Client nicht mit dem Server verbunden ist.
-                conn.identity.gameObject.GetComponent<MirrorPlayer>().SpielIstBereitsGestartetIchDarfNichtMehrRein(conn);
+                conn.Disconnect();
             }
             catch (Exception)
             {

@@ -110,7 +110,7 @@ public class MeinSteam : MonoBehaviour
 
     public void DeleteEinenSpielerAusListeEinzuladenderSpielerLoeschen(CSteamID zuEntfernenderSpieler)
     {
-        foreach (CSteamID einSpieler in listeSteamFreunde)
+        foreach (CSteamID einSpieler in listeFreundeDieEingeladenWerdenSollen)
         {
             if (einSpieler == zuEntfernenderSpieler)
             {
@@ -140,8 +140,9 @@ public class MeinSteam : MonoBehaviour
     {
         Debug.Log("GetLobbiListe");
         // The IDs and the UI entries are cleared before the request, because the callbacks only
-        // append.
+        // append; lobby data updates add list entries again (mode 0), also after an earlier join.
         if (lobbyIDs.Count > 0) lobbyIDs.Clear();
+        modusFuerGetLobbyDaten = 0;
 
         UISteuerung.MeineInstanz.AnsichtOffeneLobbysLoeschen();
 
@@ -186,7 +187,7 @@ public class MeinSteam : MonoBehaviour
         Debug.Log("OnGetLobbyData wurde aufgerufen CALLBACK lobbyID=" +lobbyId.ToString()+" Modus="+modusFuerGetLobbyDaten.ToString()+"result="+result.ToString());
         // Mode 0 adds the lobby to the UI list. Mode 1 is set by OnLobbyWurdeBetreten for a
         // joining client and starts the client with the host address. Mode 2 starts the client
-        // again with the cached address.
+        // again with the cached address, until GetLobbiesList asks for the list anew.
         switch (modusFuerGetLobbyDaten)
         {
             case 0:

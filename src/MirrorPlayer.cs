@@ -105,14 +105,6 @@ public class MirrorPlayer : NetworkBehaviour
         MeinNetzwerkManager.MeineInstanz.ServerChangeScene(levelName);
     }
 
-    [TargetRpc]
-    public void SpielIstBereitsGestartetIchDarfNichtMehrRein(NetworkConnectionToClient conn)
-    {
-        if (TargetRpc(conn, nameof(SpielIstBereitsGestartetIchDarfNichtMehrRein))) return;
-        Debug.Log("Das Spiel läuft bereits. Ich darf nicht mehr rein.");
-        MeinNetzwerkManager.MeineInstanz.StopClient();
-    }
-
     // In a level with spawn points the own figure starts at one of them.
     void SzeneGeladen(object sender, System.EventArgs e)
     {

@@ -121,14 +121,15 @@ public class UISteuerung : MonoBehaviour
     }
 
     /// <summary>
-    /// Each call adds one more subscription, so the leave handler runs once per connection event
-    /// received.
+    /// The leave handler is removed before it is added, so it stays subscribed once however many
+    /// connection events arrive.
     /// </summary>
     private void GameManager_OnEineNetzwerkverbindungSteht(object sender, System.EventArgs e)
     {
         Debug.Log("inUIsteuerung " + "Netzwerkmanager-Events werden eingebunden");
 
         //NetzwerkManager events einbinden
+        MeinNetzwerkManager.MeineInstanz.OnMeinClientHatDasSpielVerlassen -= Mein_OnMeinClientHatDasSpielVerlassen;
         MeinNetzwerkManager.MeineInstanz.OnMeinClientHatDasSpielVerlassen += Mein_OnMeinClientHatDasSpielVerlassen;
     }
 

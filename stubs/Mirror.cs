@@ -172,6 +172,9 @@ namespace Mirror
     public class NetworkConnectionToClient : NetworkConnection
     {
         internal bool bereit;
+
+        /// <summary>The server closes this client's connection; OnServerDisconnect follows.</summary>
+        public void Disconnect() => leitung?.Schliessen();
     }
 
     public class LocalConnectionToClient : NetworkConnectionToClient { }

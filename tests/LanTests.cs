@@ -45,6 +45,7 @@ public class LanTests
         {
             string bild = gast.WarteAuf("\"Lobby wurde erfolgreich betreten\"");
             Assert.DoesNotContain("StartBTN", bild);
+            Assert.DoesNotContain("NachLinksBTN", bild);
             Assert.DoesNotContain("[Fehler]", host.Log + gast.Log);
         }
     }
@@ -120,6 +121,12 @@ public class LanTests
             host.Warte(b => b.Contains(Host) && !b.Contains(Gast), "die Lobby ohne Gast");
             host.Tippe("klicke StartBTN");
             host.WarteAuf("=== Bildschirm: Galgenspiel");
+
+            // once the game runs, a player who joins is turned away and lands in the menu
+            gast.Tippe("klicke ClientLANBTN");
+            gast.WarteAuf("\"Lobby verlassen - keine Verbindung zum Server.\"");
+            gast.Warte(b => b.Contains("HostLANBTN") && !b.Contains("LobbyPanel"), "das Menü beim abgewiesenen Gast");
+            Assert.DoesNotContain("[Fehler]", host.Log);
         }
     }
 

@@ -81,6 +81,11 @@ public class SteamTests : IDisposable
         ben.Tippe("klicke BeitretenBTN");
         ben.WarteAuf("TextNameFreund \"(Host) Anna\"", "TextNameFreund \"Ben\"");
         anna.WarteAuf("TextNameFreund \"(Host) Anna\"", "Spielerzeile(Clone)\n        TextNameFreund \"Ben\"");
+
+        // back in the menu, the list shows the lobby again instead of joining it at once
+        ben.Tippe("klicke ZurueckBTN");
+        ben.WarteAuf("HostLANBTN");
+        Assert.Single(Regex.Matches(ben.Zeige("klicke ClientSteamBTN", "warte 1"), "LobbyName \"Nordlicht's Lobby\""));
     }
 
     [Fact]
@@ -90,5 +95,11 @@ public class SteamTests : IDisposable
         string bild = ben.Zeige("klicke ClientSteamBTN", "warte 1");
         Assert.Contains("\"Bitte wähle eine SteamLobby.\"", bild);
         Assert.DoesNotContain("LobbyEintrag", bild);
+
+        // after looking for Steam games, a LAN game still opens
+        ben.Tippe("klicke ZurueckBTN");
+        ben.WarteAuf("HostLANBTN");
+        ben.Tippe("klicke HostLANBTN");
+        ben.WarteAuf("TextNameFreund \"(Host) Ben\"", "StartBTN [Start]");
     }
 }
