@@ -55,7 +55,7 @@ public class LanTests
     {
         using var gast = new Spieler();
         gast.Tippe("klicke ClientLANBTN");
-        gast.WarteAuf("\"Lobby verlassen - keine Verbindung zum Server.\"");
+        gast.WarteAufMeldung("\"Lobby verlassen - keine Verbindung zum Server.\"");
         gast.Warte(b => b.Contains("HostLANBTN") && !b.Contains("LobbyPanel"), "das Menü ohne Lobby");
     }
 
@@ -124,7 +124,7 @@ public class LanTests
 
             // once the game runs, a player who joins is turned away and lands in the menu
             gast.Tippe("klicke ClientLANBTN");
-            gast.WarteAuf("\"Lobby verlassen - keine Verbindung zum Server.\"");
+            gast.WarteAufMeldung("\"Lobby verlassen - keine Verbindung zum Server.\"");
             gast.Warte(b => b.Contains("HostLANBTN") && !b.Contains("LobbyPanel"), "das Menü beim abgewiesenen Gast");
             Assert.DoesNotContain("[Fehler]", host.Log);
         }
@@ -139,7 +139,7 @@ public class LanTests
         {
             host.Tippe("klicke ZurueckBTN");
             host.Warte(b => b.Contains("HostLANBTN") && !b.Contains("LobbyPanel"), "das Menü beim Host");
-            gast.WarteAuf("\"Lobby verlassen - keine Verbindung zum Server.\"");
+            gast.WarteAufMeldung("\"Lobby verlassen - keine Verbindung zum Server.\"");
             gast.Warte(b => b.Contains("HostLANBTN") && !b.Contains("LobbyPanel"), "das Menü beim Gast");
         }
     }

@@ -95,7 +95,8 @@ sealed class Spieler : IDisposable
 
     public string WarteAuf(params string[] texte) => Warte(b => texte.All(b.Contains), string.Join(" / ", texte));
 
-    /// <summary>Waits until the output outside the screens holds the text (a command's message).</summary>
+    /// <summary>Waits until the output holds the text: a command's message, or a notice that a later
+    /// screen may already have replaced (the test may read the output late).</summary>
     public void WarteAufMeldung(string text) => Warte(_ => Ausgabe.Contains(text), text);
 
     static string Ende(string text, int laenge) => text.Length <= laenge ? text : text.Substring(text.Length - laenge);
