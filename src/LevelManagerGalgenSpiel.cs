@@ -240,7 +240,7 @@ public class LevelManagerGalgenSpiel : MonoBehaviour
         string ratewort = eingabePanel.transform.Find("EingabefeldDesSuchworts").GetComponent<TMPro.TMP_InputField>().text; //Caution auch leerzeichen sind enthalten/ sonst alle trimmen.
     
         Debug.Log("ratewort=" + ratewort);
-        Debug.Log(" MeinNetzwerkManager.MeineInstanz.networkAddress="+(MeinNetzwerkManager.MeineInstanz.networkAddress).ToString());
+        Debug.Log(" MeinNetzwerkManager.MeineInstanz.networkAddress="+MeinNetzwerkManager.MeineInstanz.networkAddress);
 
         eingabePanel.SetActive(false);
         meinMirrorPlayerGO.GetComponent<MirrorPlayer>().RatewortAnAlleSenden(ratewort);
@@ -368,14 +368,14 @@ public class LevelManagerGalgenSpiel : MonoBehaviour
         {
             //Der Ratende
             Debug.Log("ich bin ein ratender");
-            tastaturPanel.gameObject.SetActive(true);
+            tastaturPanel.SetActive(true);
             hinweisPanel.SetActive(true);
         }
         else
         {
             //Der Quizmaster
             Debug.Log("ich bin Quizmaster");
-            tastaturPanel.gameObject.SetActive(true);
+            tastaturPanel.SetActive(true);
 
         }
        
@@ -410,8 +410,7 @@ public class LevelManagerGalgenSpiel : MonoBehaviour
         string buchstabe = buchstabenGO.transform.Find("Text (TMP)").GetComponent<TMPro.TextMeshProUGUI>().text;
         Debug.Log("Jetzt sollte ein Buchstabe überall rot geworden sein: " + buchstabe);
 
-        int hatTreffer = 0;
-        int anzahltreffer = hatTreffer;
+        int anzahltreffer = 0;
 
  
         List<Transform> buchstabenAnzeigeTransformsListe = new List<Transform>(); // Leere Felder nehmen doch Platz im Array ein
@@ -421,7 +420,6 @@ public class LevelManagerGalgenSpiel : MonoBehaviour
         }
 
         Debug.Log("Anzahl Buchstaben zum Raten buchstabenAnzeigeTransformsListe.count=" + buchstabenAnzeigeTransformsListe.Count() + " rateWort.Length="+rateWort.Length);
-        int basisIndexZaehler = anzahltreffer;
         for (int i = 0; i < rateWort.Length; i++)
         {
             
@@ -433,12 +431,12 @@ public class LevelManagerGalgenSpiel : MonoBehaviour
                 Debug.Log("gewählter Buchstabe im Wort vorhanden: " + buchstabe);
                 anzahltreffer++;
                 // Relies on the tile order matching the word characters one to one.
-                buchstabenAnzeigeTransformsListe[i].gameObject.transform.Find("Text (TMP)").gameObject.GetComponent<TMPro.TextMeshProUGUI>().text = buchstabe.ToString().ToUpper();
+                buchstabenAnzeigeTransformsListe[i].Find("Text (TMP)").GetComponent<TMPro.TextMeshProUGUI>().text = buchstabe.ToUpper();
             }
         }
 
-        // An unchanged hit count means the letter is not in the word.
-        if (basisIndexZaehler == anzahltreffer)
+        // No hit means the letter is not in the word.
+        if (anzahltreffer == 0)
         {
             buchstabeFalschSound.Play();
         }
@@ -447,19 +445,18 @@ public class LevelManagerGalgenSpiel : MonoBehaviour
             buchstabeRichtigSound.Play();
         }  
 
-        bool alleBuchstabenErraten = false;
+        bool nochBuchstabenOffen = false;
         foreach (var buchstabeTransform in buchstabenAnzeigeTransformsListe)
         {
             Debug.Log("test buchstabeTransform="+ buchstabeTransform.name);
 
-            if (!buchstabeTransform.gameObject.transform.name.Contains("LEER"))
+            if (!buchstabeTransform.name.Contains("LEER"))
             {
-                Debug.Log("test " + buchstabeTransform.gameObject.transform.Find("Text (TMP)").name);
-                // Despite its name, this flag is true while any non-space tile is still empty,
-                // meaning letters remain.
-                if (buchstabeTransform.gameObject.transform.Find("Text (TMP)").GetComponent<TMPro.TextMeshProUGUI>().text == "") //Sollte der gesamt Buchstabe noch nicht in hinweisRate vorhanden sein!
+                Debug.Log("test " + buchstabeTransform.Find("Text (TMP)").name);
+                // True while any non-space tile is still empty, meaning letters remain.
+                if (buchstabeTransform.Find("Text (TMP)").GetComponent<TMPro.TextMeshProUGUI>().text == "") //Sollte der gesamt Buchstabe noch nicht in hinweisRate vorhanden sein!
                 {
-                    alleBuchstabenErraten = true;
+                    nochBuchstabenOffen = true;
                     break;
                 }
             }
@@ -470,7 +467,7 @@ public class LevelManagerGalgenSpiel : MonoBehaviour
            
             Debug.Log("Es wurde(n) " + anzahltreffer + " Buchstaben gefunden");
            
-            if (alleBuchstabenErraten)
+            if (nochBuchstabenOffen)
             {
                 Debug.Log("Der nächste Ratespieler ist dran");
             }
@@ -579,8 +576,8 @@ public class LevelManagerGalgenSpiel : MonoBehaviour
 
     private void GalgenMaennchenDarstellen()
     {
-        galgen.gameObject.SetActive(true);
-        galgenMaennchenListe[galgenZaehler].gameObject.SetActive(true);
+        galgen.SetActive(true);
+        galgenMaennchenListe[galgenZaehler].SetActive(true);
         galgenZaehler++;
     }
 }
