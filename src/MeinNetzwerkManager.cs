@@ -137,8 +137,8 @@ public class MeinNetzwerkManager : NetworkManager
             {
                 Debug.Log("inTransport1Setzen Steam wird angeschaltet ");
                 // schalte Steam an
-                if (TryGetComponent<FizzySteamworks>(out FizzySteamworks steaminstance))
-                    GetComponent<MultiplexTransport>().transports[0] = steaminstance;
+                if (TryGetComponent<FizzySteamworks>(out FizzySteamworks fizzySteamworks))
+                    GetComponent<MultiplexTransport>().transports[0] = fizzySteamworks;
 
                 else
                 {
@@ -146,8 +146,8 @@ public class MeinNetzwerkManager : NetworkManager
                     GetComponent<MultiplexTransport>().transports[0] = this.GetComponent<FizzySteamworks>();
                 }
 
-                if (TryGetComponent<SteamManager>(out SteamManager steaminstance2))
-                    steaminstance2.enabled = true;
+                if (TryGetComponent<SteamManager>(out SteamManager steaminstance))
+                    steaminstance.enabled = true;
                 else
                 {
                     gameObject.AddComponent<SteamManager>();

@@ -15,7 +15,7 @@ public class MeinSteam : MonoBehaviour
     protected Callback<LobbyEnter_t> LobbyBeigetreten;
     protected Callback<LobbyMatchList_t> LobbyList;
     protected Callback<LobbyDataUpdate_t> LobbyDataUpdated;
-    protected Callback<LobbyInvite_t> InviteUserToLobby;     // EinladungCALLBACK
+    protected Callback<LobbyInvite_t> EinladungErhalten;     // EinladungCALLBACK
 
     [SerializeField] private GameObject meinNetzwerkManagerGO = null;
     private ulong aktuelleLobbyID;
@@ -80,7 +80,7 @@ public class MeinSteam : MonoBehaviour
         LobbyList = Callback<LobbyMatchList_t>.Create(OnGetLobbyList);
         LobbyDataUpdated = Callback<LobbyDataUpdate_t>.Create(OnGetLobbyData);
 
-        InviteUserToLobby = Callback<LobbyInvite_t>.Create(MeinOnLobbyInvite);
+        EinladungErhalten = Callback<LobbyInvite_t>.Create(MeinOnLobbyInvite);
     }
 
 
@@ -160,7 +160,7 @@ public class MeinSteam : MonoBehaviour
             CSteamID lobbyID = SteamMatchmaking.GetLobbyByIndex(i);
             // Lobbies without a host address are skipped, because a client could not connect to
             // them.
-            if (SteamMatchmaking.GetLobbyData(lobbyID, HostAddressKey).ToString() != "")
+            if (SteamMatchmaking.GetLobbyData(lobbyID, HostAddressKey) != "")
             {
                 lobbyIDs.Add(lobbyID);
                 // Each request raises one LobbyDataUpdate_t, and in mode 0 that adds one UI entry
@@ -197,7 +197,7 @@ public class MeinSteam : MonoBehaviour
             case 1:
                 // The address comes from the lobby that was entered (aktuelleLobbyID), not from
                 // the lobby in this update.
-                ipAdresse=SteamMatchmaking.GetLobbyData(new CSteamID(aktuelleLobbyID), HostAddressKey).ToString();
+                ipAdresse=SteamMatchmaking.GetLobbyData(new CSteamID(aktuelleLobbyID), HostAddressKey);
                 Debug.Log("ipAdresse=" + ipAdresse);
                 MeinNetzwerkManager.MeineInstanz.networkAddress = ipAdresse;
                 MeinNetzwerkManager.MeineInstanz.StartClient();
@@ -223,8 +223,8 @@ public class MeinSteam : MonoBehaviour
         listeSteamFreunde.Clear();
         for(int i=0;i<iAnzahlSteamFreunde;i++)
         {
-            CSteamID meineCSteamID = SteamFriends.GetFriendByIndex(i, EFriendFlags.k_EFriendFlagAll);
-            listeSteamFreunde.Add(meineCSteamID);
+            CSteamID freundID = SteamFriends.GetFriendByIndex(i, EFriendFlags.k_EFriendFlagAll);
+            listeSteamFreunde.Add(freundID);
         }
     }
 
@@ -353,7 +353,7 @@ public class MeinSteam : MonoBehaviour
             return;
         }
 
-        string hostAdresse = SteamMatchmaking.GetLobbyData(new CSteamID(aktuelleLobbyID), HostAddressKey).ToString();
+        string hostAdresse = SteamMatchmaking.GetLobbyData(new CSteamID(aktuelleLobbyID), HostAddressKey);
         Debug.Log("ich bin ein Client networkaddress=" + hostAdresse);
         // The next lobby data update then starts the client instead of adding a list entry.
         modusFuerGetLobbyDaten = 1;
