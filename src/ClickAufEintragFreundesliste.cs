@@ -43,12 +43,12 @@ public class ClickAufEintragFreundesliste : MonoBehaviour, IPointerDownHandler, 
 			// green while selected and white otherwise.
 			if (MeinSteam.MeineInstanz.IstSpielerInListeEinzuladenderSpieler(freundID)) {
 					MeinSteam.MeineInstanz.DeleteEinenSpielerAusListeEinzuladenderSpielerLoeschen(freundID);
-					eventData.pointerEnter.transform.GetComponent<TMPro.TextMeshProUGUI>().color = Color.white;
+					textMeshPro.color = Color.white;
 				}
 			else
 			{
 					MeinSteam.MeineInstanz.AddEinNeuerEinzuladenderSpieler(freundID);
-					eventData.pointerEnter.transform.GetComponent<TMPro.TextMeshProUGUI>().color = Color.green;
+					textMeshPro.color = Color.green;
 				}
 
 				if (btnEinladungSenden != null)

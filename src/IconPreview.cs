@@ -14,7 +14,7 @@ public class IconPreview : MonoBehaviour
         for (int i = 0; i < icons.Length; i++)
         {
             icon = new GameObject("icon" + i);
-            icon.transform.SetParent(this.gameObject.transform);
+            icon.transform.SetParent(transform);
             icon.AddComponent<RectTransform>();
             icon.AddComponent<Image>();
             icon.GetComponent<Image>().sprite = icons[i];

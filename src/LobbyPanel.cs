@@ -140,15 +140,15 @@ public class LobbyPanel : NetworkBehaviour
         ContentLobbyListeLeeren();       
         Debug.Log("3");
 
-        foreach (var unSpiel in GameManager.MeineInstanz.GetSpielerListe())
+        foreach (var einzelnerSpieler in GameManager.MeineInstanz.GetSpielerListe())
         {            
-            if (unSpiel.isServer == true)
+            if (einzelnerSpieler.isServer == true)
             {
-                SetNeuenSpielerInLobbyAnzeigen("(Host) " + unSpiel.spielerName);
+                SetNeuenSpielerInLobbyAnzeigen("(Host) " + einzelnerSpieler.spielerName);
             }
             else
             {
-                SetNeuenSpielerInLobbyAnzeigen(unSpiel.spielerName);
+                SetNeuenSpielerInLobbyAnzeigen(einzelnerSpieler.spielerName);
             }         
         }
         Debug.Log("4");
@@ -167,7 +167,7 @@ public class LobbyPanel : NetworkBehaviour
     {
         foreach (Transform child in ContentSpielerInDerLobby.transform)
         {
-            Destroy(child.transform.gameObject);
+            Destroy(child.gameObject);
         }
     }
     #region Levels/Minispiele  Auswahl
@@ -210,7 +210,7 @@ public class LobbyPanel : NetworkBehaviour
             Debug.Log("in LevelBildAktualisieren aktuelle Levelnummer="+wert);
             // Level numbers start at 1 while the picture list starts at 0; level 1 shows picture
             // 0.
-            spielAuswahlImage.GetComponent<Image>().sprite = levelBilderListe[wert- 1];
+            spielAuswahlImage.sprite = levelBilderListe[wert- 1];
         }
     }
     #endregion

@@ -89,7 +89,7 @@ public class UISteuerung : MonoBehaviour
     public void LobbyListeLoeschen()
     {
         foreach (GameObject eintrag in listeLobbysGO)
-            Destroy(eintrag.gameObject);
+            Destroy(eintrag);
         listeLobbysGO.Clear();
     }
 
@@ -107,8 +107,8 @@ public class UISteuerung : MonoBehaviour
                 lobby.transform.SetParent(contentLobbysAnzeige.transform);
 
                 //Lobby-Name?
-                string lobbyName = SteamMatchmaking.GetLobbyData((CSteamID)lobbyIDsListe[i].m_SteamID, "name");
-                CSteamID lobbyID = (CSteamID)lobbyIDsListe[i].m_SteamID;
+                string lobbyName = SteamMatchmaking.GetLobbyData(lobbyIDsListe[i], "name");
+                CSteamID lobbyID = lobbyIDsListe[i];
 
                 lobby.name = lobbyName;
                 lobby.GetComponent<EintragOffeneSpiele>().lobbyName = lobbyName;
@@ -199,7 +199,7 @@ public class UISteuerung : MonoBehaviour
 
     public GameObject GetLobbyPanel()
     {
-        return lobbyPanel.gameObject;
+        return lobbyPanel;
     }
 
     public void SetHinweisText(string neuerText)
@@ -284,10 +284,8 @@ public class UISteuerung : MonoBehaviour
         //benenne das gelle um mit der Nr aus der Steamliste, wird bei Eintrag Anklicken ausgewertet
         anzeigeSteamfreund.name = nr.ToString();
 
-        anzeigeSteamfreund.name = nr.ToString();
-
         //Icon der Anzeige holen
-        GameObject Icon = anzeigeSteamfreund.transform.Find("OnlineStatusImage").gameObject.transform.Find("ImageAnzeige").gameObject;
+        GameObject Icon = anzeigeSteamfreund.transform.Find("OnlineStatusImage").Find("ImageAnzeige").gameObject;
 
         if (isOnline)
         {
