@@ -49,8 +49,8 @@ public class SpielFigurSteuerung : NetworkBehaviour
         float z = Input.GetAxis("Vertical");
 
         Vector3 move = new Vector3(x, 0f, z);
-        Vector3 move2 = transform.TransformDirection(move);
-        Vector3 moveAuswertung = moveSpeed * Time.deltaTime * move2;
+        Vector3 moveInBlickrichtung = transform.TransformDirection(move);
+        Vector3 moveAuswertung = moveSpeed * Time.deltaTime * moveInBlickrichtung;
         
         // Keeps the stored vertical component; x and z are already scaled by speed and frame time,
         // so Move receives a per-step displacement, not a velocity.
